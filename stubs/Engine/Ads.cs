@@ -11,7 +11,7 @@ namespace admob
     public class Admob
     {
         internal static Admob instance;
-        public static Admob Instance() { return instance ?? (instance = new Admob()); }
+        public static Admob Instance() => instance ?? (instance = new Admob());
 
         public AdmobEventHandler rewardedVideoEventHandler;
         public string banner;
@@ -22,8 +22,8 @@ namespace admob
         public void setTesting(bool testing) { }
         public void loadRewardedVideo(string rewardedID) { rewardedReady = true; }
         public void loadInterstitial() { interstitialReady = true; }
-        public bool isInterstitialReady() { return interstitialReady; }
-        public bool isRewardedVideoReady() { return rewardedReady; }
+        public bool isInterstitialReady() => interstitialReady;
+        public bool isRewardedVideoReady() => rewardedReady;
 
         public void showBannerRelative(AdSize size, AdPosition position, int margin, string name)
         {
@@ -64,7 +64,7 @@ namespace UnityEngine.Advertisements
 
         internal static void Reset() { ready = false; viewerResult = ShowResult.Finished; }
         public static void Initialize(string gameId, bool testMode) { ready = true; }
-        public static bool IsReady(string placementId = null) { return ready; }
+        public static bool IsReady(string placementId = null) => ready;
 
         public static void Show(string placementId = null, ShowOptions options = null)
         {

@@ -11,9 +11,9 @@ public class MediaPlayerCtrl : MonoBehaviour
     MEDIAPLAYER_STATE state;
     float position, readyAt;
 
-    public MEDIAPLAYER_STATE GetCurrentState() { return state; }
-    public int GetSeekPosition() { return (int)position; }
-    public int GetDuration() { return link == null ? 0 : length; }
+    public MEDIAPLAYER_STATE GetCurrentState() => state;
+    public int GetSeekPosition() => (int)position;
+    public int GetDuration() => link == null ? 0 : length;
     public void SeekTo(int ms) { position = Mathf.Clamp(ms, 0, length); }
     public void UnLoad() { link = null; state = MEDIAPLAYER_STATE.NOT_READY; }
 

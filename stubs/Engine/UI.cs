@@ -20,7 +20,7 @@ namespace UnityEngine.Events
 
         internal UnityEvent Copy(Dictionary<object, object> map)
         {
-            object Map(object o) { return o != null && map.TryGetValue(o, out var n) ? n : o; }
+            object Map(object o) => o != null && map.TryGetValue(o, out var n) ? n : o;
             return new UnityEvent { calls = calls.Select(c => ((Object)Map(c.target), c.method, Map(c.arg))).ToList() };
         }
     }
@@ -94,7 +94,7 @@ namespace UnityEngine.EventSystems
     public class EventTrigger : Component
     {
         Dictionary<string, UnityEvent> entries = new Dictionary<string, UnityEvent>();
-        public UnityEvent Entry(string id) { return entries.TryGetValue(id, out var e) ? e : entries[id] = new UnityEvent(); }
+        public UnityEvent Entry(string id) => entries.TryGetValue(id, out var e) ? e : entries[id] = new UnityEvent();
         public void OnPointerDown(PointerEventData eventData) { Entry("PointerDown").Invoke(); }
     }
 }
