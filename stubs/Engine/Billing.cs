@@ -5,12 +5,12 @@ using UnityEngine.Events;
 
 public class Billing : Component
 {
-    public static bool paid;
-    public UnityEvent onPurchased = new UnityEvent();
+	public static bool paid;
+	public UnityEvent onPurchased = new UnityEvent();
 
-    public void Buy()
-    {
-        Console.WriteLine(paid ? "Billing: paid" : "Billing: not paid");
-        if (paid) onPurchased.Invoke();
-    }
+	public void Buy()
+	{
+		Console.WriteLine(paid ? "Billing: paid" : "Billing: not paid");
+		if (paid) onPurchased.Invoke();
+	}
 }
