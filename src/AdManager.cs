@@ -203,11 +203,11 @@ public class AdManager : MonoBehaviour
       print("Admob Ad Displayed");
     }
     else
+    {
       ShowVideo();
-
-    // This runs whichever branch was taken above.
-    PlayerPrefs.SetInt("watch", 0);
-    Menu.o.UI_PlayVideo(Menu.o.video_id);
+      PlayerPrefs.SetInt("watch", 0);
+      Menu.o.UI_PlayVideo(Menu.o.video_id);
+    }
   }
 
   public void OnRewarded()

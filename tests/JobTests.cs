@@ -119,8 +119,15 @@ public class JobTests
 		Play();
 		Run("tap Screen", "tap Back", "wait 2");
 		PlayerPrefs.SetInt("watch", 3);
+		admob.Admob.Instance().viewerSkips = true;
 		var screen = Run("tap 2", "wait 2", "show");
 		Assert.Contains("AdMob rewarded video shown", screen);
+		Assert.Equal(3, PlayerPrefs.GetInt("watch"));
+		Assert.Contains("player: STOPPED", screen);
+		admob.Admob.Instance().viewerSkips = false;
+		admob.Admob.Instance().rewardedReady = true;
+		screen = Run("tap 2", "wait 2", "show");
+		Assert.Single(Lines(screen, "Banner Ad Destroyed"));
 		Assert.Contains(Playing("hx360doll02"), screen);
 		Run("tap Screen", "tap Back", "wait 2");
 		PlayerPrefs.SetInt("watch", 3);
