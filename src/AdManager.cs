@@ -203,11 +203,7 @@ public class AdManager : MonoBehaviour
       print("Admob Ad Displayed");
     }
     else
-    {
       ShowVideo();
-      PlayerPrefs.SetInt("watch", 0);
-      Menu.o.UI_PlayVideo(Menu.o.video_id);
-    }
   }
 
   public void OnRewarded()

@@ -13,6 +13,10 @@ public class Log : MonoBehaviour {
 		Application.logMessageReceived += Application_logMessageReceived;
 	}
 
+	void OnDestroy() {
+		Application.logMessageReceived -= Application_logMessageReceived;
+	}
+
 	void Application_logMessageReceived(string condition, string stackTrace, LogType type) {
 		UI += "\n\t" + string.Format("{0}, {1}, {2}", condition, stackTrace, type);
 	}

@@ -90,9 +90,13 @@ public class Web : MonoBehaviour
             Player.o.player.UnLoad();
             Player.o.player.Load(www.text);
 
-            yield return new WaitUntil(() => Player.o.player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY);
+            yield return new WaitUntil(() => Player.o.player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY || Player.o.player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.ERROR);
 
-            if (Player.o.GetComponent<RectTransform>().pivot.x == 0.5f)
+            if (Player.o.player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.ERROR)
+            {
+                Debug.Log("An error occurred while loading the video");
+            }
+            else if (Player.o.GetComponent<RectTransform>().pivot.x == 0.5f)
             {
                 Player.o.player.Play();
             }

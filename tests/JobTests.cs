@@ -124,6 +124,11 @@ public class JobTests
 		Assert.Contains("AdMob rewarded video shown", screen);
 		Assert.Equal(3, PlayerPrefs.GetInt("watch"));
 		Assert.Contains("player: STOPPED", screen);
+		admob.Admob.Instance().interstitialReady = false;
+		screen = Run("tap 2", "wait 0.5", "show");
+		Assert.Contains("No Video Ad Availale", screen);
+		Assert.Equal(3, PlayerPrefs.GetInt("watch"));
+		Assert.Contains("player: STOPPED", screen);
 		admob.Admob.Instance().viewerSkips = false;
 		admob.Admob.Instance().rewardedReady = true;
 		screen = Run("tap 2", "wait 2", "show");
