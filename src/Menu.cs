@@ -44,7 +44,7 @@ public class Menu : MonoBehaviour
 	public void UI_Refresh()
 	{
 		StopAllCoroutines();
-		StartCoroutine(Web.o.PlayVieoFromNetwork(Web.o.videoUrl));
+		StartCoroutine(Web.o.PlayVideoFromNetwork(Web.o.videoUrl));
 		o.errorMsg.transform.parent.gameObject.SetActive(false);
 	}
 
@@ -73,7 +73,7 @@ public class Menu : MonoBehaviour
 				{
 					Player.o.video = video;
 					StopAllCoroutines();
-					StartCoroutine(Web.o.PlayVieoFromNetwork(video.ID));
+					StartCoroutine(Web.o.PlayVideoFromNetwork(video.ID));
 					PlayerPrefs.SetInt("watch", PlayerPrefs.GetInt("watch", 0) + 1);
 				}
 
@@ -102,7 +102,7 @@ public class Menu : MonoBehaviour
 		Drag.o.Next(dragable);
 		Player.o.video = video;
 
-		StartCoroutine(Web.o.PlayVieoFromNetwork(video.ID));
+		StartCoroutine(Web.o.PlayVideoFromNetwork(video.ID));
 		PlayerPrefs.SetInt("watch", PlayerPrefs.GetInt("watch", 0) + 1);
 
 	}

@@ -72,7 +72,7 @@ public class Player : MonoBehaviour {
             {
                 video = videos[(videos.IndexOf(video) + 1) % videos.Count];
                 StopAllCoroutines();
-                StartCoroutine(Web.o.PlayVieoFromNetwork(video.ID));
+                StartCoroutine(Web.o.PlayVideoFromNetwork(video.ID));
                 PlayerPrefs.SetInt("watch", PlayerPrefs.GetInt("watch", 0) + 1);
                 reward_video = false;
             }

@@ -78,7 +78,7 @@ public class Web : MonoBehaviour
         }
     }
 
-    public IEnumerator PlayVieoFromNetwork(string url)
+    public IEnumerator PlayVideoFromNetwork(string url)
     {
         videoUrl = url;
         WWW www = new WWW(youtube_url_to_mp4_api + videoUrl);
