@@ -59,7 +59,7 @@ public class Drag : MonoBehaviour {
     public void UI_End(Dragable item)
     {
         print(Screen.width);
-        int acceptableDistance = (int)Screen.width / 200;
+        int acceptableDistance = Screen.width / 200;
         if (item.prevPanel && item.currPanel.pivot.x<0.5f)
         {
             if (dragX > acceptableDistance || (dragX > -acceptableDistance && item.currPanel.pivot.x < 0))
